@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using EnvDTE80;
+using Process = System.Diagnostics.Process;
 
 namespace ComponentInstaller
 {
