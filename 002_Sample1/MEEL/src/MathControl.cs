@@ -19,6 +19,14 @@ namespace MEEL
 
         private static readonly StringFormat Format = CreateFormat();
 
+        private MathRow expression;
+
+        // The cursor stands in cursorRow before the node at cursorIndex; painting finds where it is drawn.
+        private MathRow cursorRow;
+        private int cursorIndex;
+        private float cursorX;
+        private RectangleF cursorBound;
+
         #endregion
 
         #region Constructor
@@ -42,9 +50,18 @@ namespace MEEL
         public PaletteOptions Palette { get; } = new PaletteOptions();
 
         /// <summary>
-        /// The formula; null when empty.
+        /// The formula; null when empty. Setting it puts the cursor at its end.
         /// </summary>
-        public MathRow Expression { get; set; }
+        public MathRow Expression
+        {
+            get { return expression; }
+            set
+            {
+                expression = cursorRow = value;
+                cursorIndex = value == null ? 0 : value.Count;
+                Invalidate();
+            }
+        }
 
         #endregion
 
@@ -125,24 +142,33 @@ namespace MEEL
         /// </summary>
         private float DrawRow(Graphics g, MathRow row, float x, float y, Brush brush)
         {
-            foreach (MathNode node in row)
+            float start = x, height = ContenttDrawOptions.TextFont.Height;
+            for (int i = 0; i <= row.Count; i++)
             {
+                if (row == cursorRow && i == cursorIndex)
+                {
+                    cursorX = x;
+                }
+                if (i == row.Count)
+                {
+                    break;
+                }
+                MathNode node = row[i];
                 if (node.Function == null)
                 {
                     x = DrawText(g, node.Symbol.ToString(), x, y, brush);
                     continue;
                 }
                 x = DrawText(g, node.Function.Parts[0], x, y, brush);
-                for (int i = 0; i < node.Arguments.Length; i++)
+                for (int a = 0; a < node.Arguments.Length; a++)
                 {
-                    x = DrawRow(g, node.Arguments[i], x, y, brush);
-                    x = DrawText(g, node.Function.Parts[i + 1], x, y, brush);
+                    x = DrawRow(g, node.Arguments[a], x, y, brush);
+                    x = DrawText(g, node.Function.Parts[a + 1], x, y, brush);
                 }
             }
             if (row.Count == 0)
             {
                 // An empty row is an empty box.
-                float height = ContenttDrawOptions.TextFont.Height;
                 if (brush != null)
                 {
                     using (Pen pen = new Pen(brush))
@@ -151,6 +177,10 @@ namespace MEEL
                     }
                 }
                 x += height / 2 + 2;
+            }
+            if (row == cursorRow)
+            {
+                cursorBound = RectangleF.FromLTRB(start, y, x, y + height);
             }
             return x;
         }
@@ -198,6 +228,106 @@ namespace MEEL
             using (Brush brush = ContenttDrawOptions.FormulaBrush.Create(ClientRectangle))
             {
                 DrawRow(g, Expression, LayoutOptions.LeftIndent, y, brush);
+            }
+            g.DrawRectangle(ContenttDrawOptions.BoundCursorPen, cursorBound.X, cursorBound.Y, cursorBound.Width, cursorBound.Height);
+            g.DrawLine(ContenttDrawOptions.CursorPen, cursorX, y, cursorX, y + ContenttDrawOptions.TextFont.Height);
+        }
+
+        #endregion
+
+        #region Input
+
+        /// <summary>
+        /// Inserts at the cursor; a function takes the cursor into its first argument.
+        /// </summary>
+        private void Insert(MathNode node)
+        {
+            if (Expression == null)
+            {
+                Expression = new MathRow();
+            }
+            cursorRow.Insert(cursorIndex++, node);
+            if (node.Arguments != null)
+            {
+                cursorRow = node.Arguments[0];
+                cursorIndex = 0;
+            }
+            Invalidate();
+        }
+
+        /// <summary>
+        /// Every cursor position in the order Left and Right walk them: a function's arguments lie between
+        /// the positions before and after it.
+        /// </summary>
+        private static void AddPositions(MathRow row, List<(MathRow, int)> positions)
+        {
+            for (int i = 0; i <= row.Count; i++)
+            {
+                positions.Add((row, i));
+                if (i < row.Count && row[i].Arguments != null)
+                {
+                    foreach (MathRow argument in row[i].Arguments)
+                    {
+                        AddPositions(argument, positions);
+                    }
+                }
+            }
+        }
+
+        private void MoveCursor(int step)
+        {
+            List<(MathRow, int)> positions = new List<(MathRow, int)>();
+            AddPositions(Expression, positions);
+            int at = positions.IndexOf((cursorRow, cursorIndex)) + step;
+            if (at >= 0 && at < positions.Count)
+            {
+                (cursorRow, cursorIndex) = positions[at];
+            }
+        }
+
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return keyData == Keys.Left || keyData == Keys.Right || base.IsInputKey(keyData);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (Expression == null)
+            {
+                return;
+            }
+            if (e.KeyCode == Keys.Left || e.KeyCode == Keys.Right)
+            {
+                MoveCursor(e.KeyCode == Keys.Left ? -1 : 1);
+            }
+            else if (e.KeyCode == Keys.Back && cursorIndex > 0)
+            {
+                cursorRow.RemoveAt(--cursorIndex);
+            }
+            Invalidate();
+        }
+
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            if (!char.IsControl(e.KeyChar))
+            {
+                Insert(new MathNode(e.KeyChar));
+            }
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            Focus();
+            int bottom;
+            foreach (KeyValuePair<MathFunction, Rectangle> entry in PaletteEntries(out bottom))
+            {
+                if (entry.Value.Contains(e.Location))
+                {
+                    Insert(new MathNode(entry.Key));
+                }
             }
         }
 
