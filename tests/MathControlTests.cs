@@ -55,7 +55,7 @@ namespace MEEL.Tests
         /// </summary>
         private class Input : MathControl
         {
-            public void Click(MathFunction function)
+            public void ClickEntry(MathFunction function)
             {
                 int bottom;
                 Rectangle entry = PaletteEntries(out bottom).Single(e => e.Key == function).Value;
@@ -92,7 +92,7 @@ namespace MEEL.Tests
             trigonometry.Sin.ShowInPalette = trigonometry.Cos.ShowInPalette = true;
             Input control = new Input();
             control.ContentMetadata.FunctionDictionary.Add(trigonometry);
-            control.Click(trigonometry.Sin);
+            control.ClickEntry(trigonometry.Sin);
             control.Type("x");
             control.Press(Keys.Right);
             control.Type("+1");
@@ -106,7 +106,7 @@ namespace MEEL.Tests
             functions.Summ.ShowInPalette = true;
             Input control = new Input();
             control.ContentMetadata.FunctionDictionary.Add(functions);
-            control.Click(functions.Summ);
+            control.ClickEntry(functions.Summ);
             control.Type("1");
             control.Press(Keys.Right);
             control.Type("2");
