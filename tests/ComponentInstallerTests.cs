@@ -34,7 +34,9 @@ namespace ComponentInstaller.Tests
             window.Setup(w => w.Object).Returns(toolbox.Object);
             Mock<DTE> dte = new Mock<DTE>();
             Mock<Solution> solution = new Mock<Solution>();
-            solution.As<Solution2>();
+            // Adding the dummy project from its template creates its folder.
+            solution.As<Solution2>().Setup(s => s.AddFromTemplate(It.IsAny<string>(), It.IsAny<string>(), "dummyproj", false))
+                .Callback((string template, string folder, string name, bool exclusive) => Directory.CreateDirectory(folder));
             dte.Setup(d => d.Solution).Returns(solution.Object);
             dte.Setup(d => d.Windows.Item(It.IsAny<object>())).Returns(window.Object);
             tabs.Setup(t => t.Count).Returns(present.Length);
@@ -105,6 +107,7 @@ namespace ComponentInstaller.Tests
         [Fact]
         public void ProgramTriesEachVisualStudioVersionInOrder()
         {
+            // setup.xml starts with an XML declaration and holds its tab under a root element.
             string output = Run("setup.xml");
             int at = 0;
             foreach (string version in new[] { "VS2008", "VS2005", "VS2003", "VS2010" })

@@ -84,8 +84,10 @@ namespace ComponentInstaller
             Console.WriteLine(string.Format("Install components. Tab name: {0};",tabName));
             // Workaround for adding tabs. We create a dummy project from a template
             // before working with the toolbox.
-            string unknownProject = System.IO.Path.GetFileNameWithoutExtension(
-                System.IO.Path.GetTempFileName());
+            string tempFile = System.IO.Path.GetTempFileName();
+            // Only the unique name is wanted; the empty file GetTempFileName creates is removed.
+            System.IO.File.Delete(tempFile);
+            string unknownProject = System.IO.Path.GetFileNameWithoutExtension(tempFile);
             // GetTempPath ends with a separator, so plain concatenation yields a valid folder path
             // under the temp directory.
             String unkownProjectPath = String.Format("{0}{1}", 
@@ -97,6 +99,7 @@ namespace ComponentInstaller
             // The dummy solution is closed without saving; only its side effect on the toolbox
             // state is wanted.
             soln2.Close(false);
+            System.IO.Directory.Delete(unkownProjectPath, true);
 
             dteObject.ExecuteCommand("View.PropertiesWindow", "");
 
@@ -120,9 +123,9 @@ namespace ComponentInstaller
                 ourTab.Activate();
 
                 string name, file, path;
-                // Iterating ChildNodes as XmlElement throws InvalidCastException if the tab
-                // contains comments or text nodes.
-                foreach (XmlElement compElement in xtab.ChildNodes)
+                // Only element children are components; comments and text nodes in the tab are
+                // skipped.
+                foreach (XmlElement compElement in xtab.SelectNodes("*"))
                 {
                     name = compElement.Attributes["name"].Value;
                     file = compElement.Attributes["file"].Value;

@@ -46,11 +46,10 @@ namespace ComponentInstaller
                         {
                             try
                             {
-                                // xdoc.ChildNodes holds the document's top-level nodes, and each
-                                // element's name is used as a tab name; an XML declaration or
-                                // comment there is not an XmlElement and throws, ending that
-                                // version.
-                                foreach (XmlElement tab in xdoc.ChildNodes)
+                                // Each element under the document's root element is a tab, and its
+                                // name is used as the tab name; an XML declaration or comment is
+                                // skipped.
+                                foreach (XmlElement tab in xdoc.DocumentElement.SelectNodes("*"))
                                 {
                                     string tabName = tab.Name;
                                     // A fresh environment instance is started and quit for every

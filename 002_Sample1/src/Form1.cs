@@ -17,7 +17,7 @@ namespace Sample1
         {
             // The formula is rendered on a white background before the dialog opens, so rendering
             // happens even if the user cancels.
-            Image SaveImage = mathControl1.SaveToImage(Color.White);
+            using (Image SaveImage = mathControl1.SaveToImage(Color.White))
             using (SaveFileDialog SFD = new SaveFileDialog())
             {
                 if (SFD.ShowDialog() == DialogResult.OK)
