@@ -90,16 +90,16 @@ namespace ComponentInstaller
             string unknownProject = System.IO.Path.GetFileNameWithoutExtension(tempFile);
             // GetTempPath ends with a separator, so plain concatenation yields a valid folder path
             // under the temp directory.
-            String unkownProjectPath = String.Format("{0}{1}", 
+            String unknownProjectPath = String.Format("{0}{1}", 
                 System.IO.Path.GetTempPath(),unknownProject);
             EnvDTE80.Solution2 soln2 = dteObject.Solution as EnvDTE80.Solution2;
             string TemplatePath;
             TemplatePath = soln2.GetProjectTemplate("WindowsApplication.zip", "CSharp"); //you may need to change these since they are tied to the specific release of Visual Studio
-            soln2.AddFromTemplate(TemplatePath, unkownProjectPath, "dummyproj", false);
+            soln2.AddFromTemplate(TemplatePath, unknownProjectPath, "dummyproj", false);
             // The dummy solution is closed without saving; only its side effect on the toolbox
             // state is wanted.
             soln2.Close(false);
-            System.IO.Directory.Delete(unkownProjectPath, true);
+            System.IO.Directory.Delete(unknownProjectPath, true);
 
             dteObject.ExecuteCommand("View.PropertiesWindow", "");
 
@@ -194,12 +194,12 @@ namespace ComponentInstaller
         {
             while (IsOpenVS())
             {
-                DialogResult result2 = MessageBox.Show(
+                DialogResult result = MessageBox.Show(
                     "Setup has found that MS Visual Studio .NET is running.\r\n" + 
                     "Please close it and click the OK button to continue the installation process.\r\n" +
                     "To skip this operation click Cancel.",
                     "Setup Wizard", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation);
-                if (result2 == DialogResult.Cancel)
+                if (result == DialogResult.Cancel)
                 {
                     return true;
                 }
