@@ -93,8 +93,7 @@ namespace ComponentInstaller
             String unknownProjectPath = String.Format("{0}{1}", 
                 System.IO.Path.GetTempPath(),unknownProject);
             EnvDTE80.Solution2 soln2 = dteObject.Solution as EnvDTE80.Solution2;
-            string TemplatePath;
-            TemplatePath = soln2.GetProjectTemplate("WindowsApplication.zip", "CSharp"); //you may need to change these since they are tied to the specific release of Visual Studio
+            string TemplatePath = soln2.GetProjectTemplate("WindowsApplication.zip", "CSharp"); //you may need to change these since they are tied to the specific release of Visual Studio
             soln2.AddFromTemplate(TemplatePath, unknownProjectPath, "dummyproj", false);
             // The dummy solution is closed without saving; only its side effect on the toolbox
             // state is wanted.
@@ -112,11 +111,7 @@ namespace ComponentInstaller
             ToolBoxTabs toolTabs = (toolbox.Object as ToolBox).ToolBoxTabs;
             dteObject.ExecuteCommand("View.PropertiesWindow", "");
 
-            ToolBox box = (ToolBox)toolbox.Object;
-
-            ToolBoxTab ourTab = null;
-
-            ourTab = FindOrCreateTab(toolTabs, tabName);
+            ToolBoxTab ourTab = FindOrCreateTab(toolTabs, tabName);
 
             if (ourTab != null)
             {
