@@ -43,7 +43,7 @@ namespace MEEL
 
         public ContentMetadata ContentMetadata { get; } = new ContentMetadata();
 
-        public ContentDrawOptions ContenttDrawOptions { get; } = new ContentDrawOptions();
+        public ContentDrawOptions ContentDrawOptions { get; } = new ContentDrawOptions();
 
         public LayoutOptions LayoutOptions { get; } = new LayoutOptions();
 
@@ -82,13 +82,13 @@ namespace MEEL
                 }
             }
             Bitmap image = new Bitmap((int)Math.Ceiling(width) + 2 * LayoutOptions.LeftIndent,
-                ContenttDrawOptions.TextFont.Height + 2 * LayoutOptions.LineSpacing);
+                ContentDrawOptions.TextFont.Height + 2 * LayoutOptions.LineSpacing);
             using (Graphics g = Graphics.FromImage(image))
             {
                 g.Clear(background);
                 if (Expression != null)
                 {
-                    using (Brush brush = ContenttDrawOptions.FormulaBrush.Create(new Rectangle(Point.Empty, image.Size)))
+                    using (Brush brush = ContentDrawOptions.FormulaBrush.Create(new Rectangle(Point.Empty, image.Size)))
                     {
                         DrawRow(g, Expression, LayoutOptions.LeftIndent, LayoutOptions.LineSpacing, brush);
                     }
@@ -142,7 +142,7 @@ namespace MEEL
         /// </summary>
         private float DrawRow(Graphics g, MathRow row, float x, float y, Brush brush)
         {
-            float start = x, height = ContenttDrawOptions.TextFont.Height;
+            float start = x, height = ContentDrawOptions.TextFont.Height;
             for (int i = 0; i <= row.Count; i++)
             {
                 if (row == cursorRow && i == cursorIndex)
@@ -189,9 +189,9 @@ namespace MEEL
         {
             if (brush != null)
             {
-                g.DrawString(text, ContenttDrawOptions.TextFont, brush, x, y, Format);
+                g.DrawString(text, ContentDrawOptions.TextFont, brush, x, y, Format);
             }
-            return x + g.MeasureString(text, ContenttDrawOptions.TextFont, PointF.Empty, Format).Width;
+            return x + g.MeasureString(text, ContentDrawOptions.TextFont, PointF.Empty, Format).Width;
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -203,7 +203,7 @@ namespace MEEL
             if (bottom > 0)
             {
                 Rectangle palette = new Rectangle(0, 0, Width - 1, bottom);
-                using (Brush back = Palette.BackgaundBrush.Create(palette))
+                using (Brush back = Palette.BackgroundBrush.Create(palette))
                 using (Brush border = Palette.BorderBrush.Create(palette))
                 using (Pen pen = new Pen(border))
                 {
@@ -219,18 +219,18 @@ namespace MEEL
             float y = bottom + LayoutOptions.LineSpacing;
             if (Expression == null)
             {
-                using (Brush brush = ContenttDrawOptions.NullTextBrush.Create(ClientRectangle))
+                using (Brush brush = ContentDrawOptions.NullTextBrush.Create(ClientRectangle))
                 {
-                    g.DrawString(Hint, ContenttDrawOptions.NullTextFont, brush, LayoutOptions.LeftIndent, y);
+                    g.DrawString(Hint, ContentDrawOptions.NullTextFont, brush, LayoutOptions.LeftIndent, y);
                 }
                 return;
             }
-            using (Brush brush = ContenttDrawOptions.FormulaBrush.Create(ClientRectangle))
+            using (Brush brush = ContentDrawOptions.FormulaBrush.Create(ClientRectangle))
             {
                 DrawRow(g, Expression, LayoutOptions.LeftIndent, y, brush);
             }
-            g.DrawRectangle(ContenttDrawOptions.BoundCursorPen, cursorBound.X, cursorBound.Y, cursorBound.Width, cursorBound.Height);
-            g.DrawLine(ContenttDrawOptions.CursorPen, cursorX, y, cursorX, y + ContenttDrawOptions.TextFont.Height);
+            g.DrawRectangle(ContentDrawOptions.BoundCursorPen, cursorBound.X, cursorBound.Y, cursorBound.Width, cursorBound.Height);
+            g.DrawLine(ContentDrawOptions.CursorPen, cursorX, y, cursorX, y + ContentDrawOptions.TextFont.Height);
         }
 
         #endregion

@@ -18,7 +18,7 @@ namespace MEEL
         public Pen DragCursorBound { get; } = new Pen(Color.LightGray);
         public Pen DragCursorPen { get; } = new Pen(Color.Gray);
         public GradientBrush FormulaBrush { get; } = new GradientBrush(Color.Black);
-        public GradientBrush FormulsBrushSelected { get; } = new GradientBrush(Color.White);
+        public GradientBrush FormulaBrushSelected { get; } = new GradientBrush(Color.White);
         public GradientBrush NullTextBrush { get; } = new GradientBrush(Color.Gray);
         public GradientBrush SelectedBrush { get; } = new GradientBrush(Color.LightBlue);
         public Font NullTextFont { get; set; } = new Font(FontFamily.GenericSansSerif, 12f, FontStyle.Italic);
@@ -42,7 +42,7 @@ namespace MEEL
 
     public class PaletteOptions
     {
-        public GradientBrush BackgaundBrush { get; } = new GradientBrush(Color.WhiteSmoke);
+        public GradientBrush BackgroundBrush { get; } = new GradientBrush(Color.WhiteSmoke);
         public GradientBrush BorderBrush { get; } = new GradientBrush(Color.WhiteSmoke);
     }
 
