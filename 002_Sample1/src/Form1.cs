@@ -115,7 +115,7 @@ namespace Sample1
             exponential1.Log.ShowInPalette = true;
             this.mathControl1.ContentMetadata.FunctionDictionary.AddRange(new MEEL.MathTree.MetaData.IFunctionCollection[] { baseMathFunctions1, trigonometry1, integrals1, exponential1
             });
-            ((System.Collections.Generic.List<MEEL.MathTree.MathType>)(new MEEL.MathTree.MetaData.TypeCollection())).Add(((MEEL.MathTree.MathType)(resources.GetObject("resource.TypeCollection"))));
+            new MEEL.MathTree.MetaData.TypeCollection().Add((MEEL.MathTree.MathType)resources.GetObject("resource.TypeCollection"));
             this.mathControl1.ContentDrawOptions.BoundCursorPen.Color = System.Drawing.Color.Salmon;
             this.mathControl1.ContentDrawOptions.BoundCursorPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
             this.mathControl1.ContentDrawOptions.CursorPen.Color = System.Drawing.Color.Blue;
